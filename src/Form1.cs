@@ -32,6 +32,7 @@ namespace ResourceRebuild
 			m_workPath = Application.StartupPath;
 			m_ResourceFilesPath = Path.Combine(m_workPath,"ResourceFile.drs");
 			m_resourceFile = Path.Combine(m_workPath,"ResourceFile.drs");
+			m_ulog = new ArrayList();
 
 		}
 		protected override void Dispose( bool disposing )

@@ -106,5 +106,18 @@ namespace ResourceRebuild.Tests
 				Assert.Equal(false, entry[3]);
 			}
 		}
+
+		[Fact]
+		public void AddResourceKeepsEarlierEntriesFromANewLockFile()
+		{
+			DateTime first = new DateTime(2026, 1, 2, 3, 4, 5);
+			DateTime second = new DateTime(2026, 6, 7, 8, 9, 10);
+			FormInFolder().AddResource("ann", "x.dwg", first, true);
+			FormInFolder().AddResource("bob", "y.dbf", second, false);
+			ArrayList entries = LockFileEntries();
+			Assert.Equal(2, entries.Count);
+			Assert.Equal(new object[] { "x.dwg", "ann", first, true }, ((ArrayList)entries[0]).ToArray());
+			Assert.Equal(new object[] { "y.dbf", "bob", second, false }, ((ArrayList)entries[1]).ToArray());
+		}
 	}
 }
