@@ -94,22 +94,20 @@ namespace ResourceRebuild
 			File.Delete(m_ResourceFilesPath);
 
 			
-			string fileToLoadPath,fileEx,fileLog;
+			string fileEx;
 			string[] files=Directory.GetFiles(m_workPath,"*.*");
 			foreach(string fileToLoad in files)
 			{
-				fileToLoadPath = fileToLoad;
-				fileEx = Path.GetExtension(fileToLoadPath).ToLower();
+				fileEx = Path.GetExtension(fileToLoad).ToLower();
 				switch(fileEx)
 				{
 					case ".dwg":
 					case ".dbf":
 					case ".xml":
-						AddResource("",new FileInfo(fileToLoadPath).Name,DateTime.Now,false);
+						AddResource("",new FileInfo(fileToLoad).Name,DateTime.Now,false);
 						break;
 				}
 			}
-			fileLog=m_ulog.ToString();
 			MessageBox.Show("Resource Lock File Rebuilt");
 		}	
 		private ArrayList DeSerialiseResource()
