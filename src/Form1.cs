@@ -125,7 +125,6 @@ namespace ResourceRebuild
 				{
 					lock (this)
 					{
-						ArrayList rl=new ArrayList();
 						BinaryFormatter bFormatter = new BinaryFormatter();
 						m_ulog=(ArrayList)bFormatter.Deserialize(m_tempfile);
 						m_tempfile.Close();
