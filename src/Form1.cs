@@ -12,7 +12,6 @@ namespace ResourceRebuild
 	{
 		private System.Windows.Forms.Button button1;
 		private ArrayList m_ulog;
-		private ArrayList m_tempList;
 		private UserDetails m_udetails;
 		private Stream m_tempfile;
 		private string m_workPath;
@@ -163,8 +162,7 @@ namespace ResourceRebuild
 		{
 			try
 			{
-				m_tempList = new ArrayList();
-				m_tempList = this.DeSerialiseResource();
+				this.DeSerialiseResource();
 				m_udetails = new UserDetails(user,filename,dateTime,_lock);
 				m_ulog.Add(m_udetails.UDetails);
 				SerialiseResource();
